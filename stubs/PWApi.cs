@@ -209,17 +209,7 @@ namespace PWApi
 
         public static int GetProjectNoFromPath(string sPath)
         {
-            int iProjectId = 0;
-            foreach (string sName in sPath.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                Folder child = FindChild(iProjectId, sName, null);
-                if (null == child)
-                {
-                    return 0;
-                }
-                iProjectId = child.Id;
-            }
-            return iProjectId;
+            return WalkPath(sPath, (iParentId, sName) => null);
         }
 
         /// <summary>
@@ -228,16 +218,27 @@ namespace PWApi
         /// </summary>
         public static int BuildPathWithBackslashesOnly(string sPath, int iOwnerId, int iEnvironmentId, int iStorageId, int iWorkflowId = 0)
         {
+            return WalkPath(sPath, (iParentId, sName) =>
+            {
+                Folder child = Datasource.AddFolder(iParentId, sName);
+                child.EnvironmentId = iEnvironmentId;
+                child.StorageId = iStorageId;
+                child.WorkflowId = iWorkflowId;
+                return child;
+            });
+        }
+
+        // Walks a backslash path from the top, empty segments dropped; a missing folder comes from
+        // makeMissing, and where that gives none the walk ends with 0
+        static int WalkPath(string sPath, Func<int, string, Folder> makeMissing)
+        {
             int iProjectId = 0;
             foreach (string sName in sPath.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                Folder child = FindChild(iProjectId, sName, null);
+                Folder child = FindChild(iProjectId, sName, null) ?? makeMissing(iProjectId, sName);
                 if (null == child)
                 {
-                    child = Datasource.AddFolder(iProjectId, sName);
-                    child.EnvironmentId = iEnvironmentId;
-                    child.StorageId = iStorageId;
-                    child.WorkflowId = iWorkflowId;
+                    return 0;
                 }
                 iProjectId = child.Id;
             }
@@ -288,9 +289,8 @@ namespace ECComponentAssembly
     {
         public static string GetClassNameFromClassId(int iClassId)
         {
-            string sName = "";
-            PWApi.Datasource.m_ClassNames.TryGetValue(iClassId, out sName);
-            return sName ?? "";
+            string sName;
+            return PWApi.Datasource.m_ClassNames.TryGetValue(iClassId, out sName) ? sName : "";
         }
 
         /// <summary>
