@@ -44,12 +44,20 @@ namespace ECComponentAssembly
 
         /// <summary>
         /// The copy keeps the template's name, so the new folder is found again under the parent by
-        /// that name and then renamed.
+        /// that name, among the folders that were not there before the copy, and then renamed.
         /// </summary>
         private static bool CopyProject(int lSourceProjectId, string sSourceName, int lParentProjectId, string szProjectNameP, ref int lCreatedProjectIdP,
                                         bool bCopyDocuments, int iEnvId, int iStorageId, int iWorkflowId)
         {
             int iModifiersFlags = 0;
+            // Folders already under the parent, so that one named like the template is not taken
+            // for the copy
+            List<int> listExistingProjectIds = new List<int>();
+            int iNbExistingProjects = PWWrapper.aaApi_SelectChildProjects(lParentProjectId);
+            for (int iLoop = 0; iLoop < iNbExistingProjects; iLoop++)
+            {
+                listExistingProjectIds.Add(PWWrapper.aaApi_GetProjectNumericProperty(PWWrapper.ProjectProperty.Id, iLoop));
+            }
             // Existing securities are always removed. Existing documents are removed only when
             // bCopyDocuments is false.
             if (true == PWWrapper.aaApi_CopyProject(lSourceProjectId, lParentProjectId,
@@ -69,7 +77,8 @@ namespace ECComponentAssembly
                 int iNbChildProjects = PWWrapper.aaApi_SelectChildProjects(lParentProjectId);
                 for (int iLoop = 0; iLoop < iNbChildProjects; iLoop++)
                 {
-                    if (sSourceName.ToLower() == PWWrapper.aaApi_GetProjectStringProperty(PWWrapper.ProjectProperty.Name,iLoop).ToLower())
+                    if (sSourceName.ToLower() == PWWrapper.aaApi_GetProjectStringProperty(PWWrapper.ProjectProperty.Name,iLoop).ToLower() &&
+                        false == listExistingProjectIds.Contains(PWWrapper.aaApi_GetProjectNumericProperty(PWWrapper.ProjectProperty.Id, iLoop)))
                     {
                         lCreatedProjectIdP = PWWrapper.aaApi_GetProjectNumericProperty(PWWrapper.ProjectProperty.Id, iLoop);
                         // The -1 arguments pass through to the modify call unchanged. The new name

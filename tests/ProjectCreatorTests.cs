@@ -64,6 +64,11 @@ namespace ECComponentAssembly.Tests
             Assert.Equal(new[] { "plan.dgn" }, folder.Documents);
             Assert.Equal(new[] { "40", "51.5", "-0.12", "City" }, new[] { folder.Properties["Span"], folder.Properties["Latitude"], folder.Properties["Longitude"], folder.Properties["Owner"] });
             AssertBox(folder.Id, 51.5, -0.12);
+
+            // A copy made beside its template leaves the template as it is
+            Assert.True(Create(@"Templates\B-102", "Bridge", "Bridge Template", out folder));
+            Assert.NotEqual(m_Template.Id, folder.Id);
+            Assert.Equal(new[] { "Bridge Template", "B-102" }, new[] { m_Template.Name, folder.Name });
         }
 
         [Fact]
