@@ -62,10 +62,10 @@ namespace ECComponentAssembly
             // bCopyDocuments is false.
             if (true == PWWrapper.aaApi_CopyProject(lSourceProjectId, lParentProjectId,
             
-                                                    (PWWrapper.ProjectCopyDeleteAndExportFlags)((int)PWWrapper.ProjectCopyDeleteAndExportFlags.REMOVE_EXISITING_SECURITIES |
-                                                                                       (int)PWWrapper.ProjectCopyDeleteAndExportFlags.UPDATE_PROPERTIES |
-                                                                                       (int)PWWrapper.ProjectCopyDeleteAndExportFlags.ALL_ATTRIBUTES|
-                                                                                       (bCopyDocuments ? 0 : (int)PWWrapper.ProjectCopyDeleteAndExportFlags.REMOVE_EXISTING_DOCUMENTS)),
+                                                    PWWrapper.ProjectCopyDeleteAndExportFlags.REMOVE_EXISITING_SECURITIES |
+                                                    PWWrapper.ProjectCopyDeleteAndExportFlags.UPDATE_PROPERTIES |
+                                                    PWWrapper.ProjectCopyDeleteAndExportFlags.ALL_ATTRIBUTES |
+                                                    (bCopyDocuments ? 0 : PWWrapper.ProjectCopyDeleteAndExportFlags.REMOVE_EXISTING_DOCUMENTS),
                                                     IntPtr.Zero,
                                                     IntPtr.Zero,
                                                     ref iModifiersFlags))
