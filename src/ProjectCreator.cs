@@ -144,11 +144,7 @@ namespace ECComponentAssembly
                             lCreationSubTreeId = PWWrapper.BuildPathWithBackslashesOnly(sNewParentName, -1, iEnvId, iStorageId, iWorkflow);
                     }
 
-                    int lid = 0;
-                    if (true == CopyProject(lTemplateProjectId, sTemplateName, lCreationSubTreeId, sNewSubProjectName, ref lid, bCopyDocuments, iEnvId, iStorageId, iWorkflow))
-                    {
-                        lCreatedProjectId = lid;
-                    }
+                    CopyProject(lTemplateProjectId, sTemplateName, lCreationSubTreeId, sNewSubProjectName, ref lCreatedProjectId, bCopyDocuments, iEnvId, iStorageId, iWorkflow);
                     
                 }
                 else
