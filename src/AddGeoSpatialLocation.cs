@@ -23,9 +23,6 @@ namespace ECComponentAssembly
          {
             BPSUtilities.WriteLog(ex.Message);
          }
-         finally
-         {
-         }
          // Any exception from the native call is logged and reported as false, the same as a
          // refused assignment.
          return false;
